@@ -1,0 +1,71 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Events;
+using Autodesk.Revit.UI.Selection;
+namespace SelvaNix
+{
+    /// <summary>
+    /// Despite the name, only cable-tray elements pass this filter.
+    /// </summary>
+    public class PipeAndCableTraySF :ISelectionFilter
+    {
+        public bool AllowElement(Element element)
+        {
+            int elecategoryId = element.Category.Id.IntegerValue;
+            // Built-in category id; elements without a category would throw here.
+            if (elecategoryId == -2008130)          // 线槽的Category
+            {
+                return true;
+            }
+            else
+                return false;
+        }
+
+        /// <summary>
+        /// Sub-element references are refused, so only whole elements can be picked.
+        /// </summary>
+        public bool AllowReference(Reference reference, XYZ position)
+        {
+            return false;
+        }
+    }//end of PipeAndCableTraySF
+
+    public class ReferencePlaneSF:ISelectionFilter
+    {
+        public bool AllowElement(Element element)
+        {
+            int elecategoryId = element.Category.Id.IntegerValue;
+            // Built-in category id for reference planes.
+            if (elecategoryId == -2000530)          // Referenceplane的Cateroty
+            {
+                return true;
+            }
+            else
+                return false;
+        }
+
+        public bool AllowReference(Reference reference, XYZ position)
+        {
+            return false;
+        }
+    }//end of ReferencePlaneSF
+
+    public class HangerSF:ISelectionFilter
+    {
+        public bool AllowElement(Element elem)
+        {
+            int elycategoryId = elem.Category.Id.IntegerValue;
+            // 选择关联模型的吊架实例，写出吊架的型钢Reference
+            if (elycategoryId == -2000151)
+            {
+                return true;
+            }
+            else
+                return false;
+        }
+        public bool AllowReference(Reference reference, XYZ position)
+        {
+            return false;
+        }
+    }//end of HangerSF
+}
