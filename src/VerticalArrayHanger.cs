@@ -6,9 +6,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.Attributes;
-using SelvaNix.BeamHanger;
-using SelvaNix.WallHanger;
-using SelvaNix.ProtectHanger;
 using Account;
 
 namespace SelvaNix
