@@ -80,6 +80,36 @@ namespace SelvaNix.Tests
 
         public List<FamilyInstance> Hangers() => new FilteredElementCollector(Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
 
+        /// <summary>
+        /// What SeveralHangersCreateQ.Execute calls after the registration check, in its order, with
+        /// the picks queued: the link, the trays, then one builder call per plane until Esc.
+        /// </summary>
+        public bool PlaceHangers(IEnumerable<Element> trays, params ReferencePlane[] planes)
+        {
+            Selection.Answers.Enqueue(trays.ToList());
+            foreach (ReferencePlane plane in planes)
+            {
+                Selection.Answers.Enqueue(plane);
+            }
+            Document linkDoc = FileOper.GetLinkFile(UiApp, Doc);
+            IList<Element> mepCurveList = ElemSelFilter.SelectPipeAndCableTrayElement(Selection);
+            Reference reference;
+            while (null != (reference = ElemSelFilter.SelectReferencePlane(Selection)))
+            {
+                ReferencePlane rp = Doc.GetElement(reference) as ReferencePlane;
+                bool placed = MEPCurveAngle.IsHorizontalCurve(mepCurveList)
+                    ? HorizontalArrayHanger.CreateSingleHanger(Doc, linkDoc, Selection, mepCurveList, rp, "")
+                    : MEPCurveAngle.IsVerticalCurve(mepCurveList)
+                        ? VerticalArrayHanger.CreateSingleHanger(Doc, linkDoc, Selection, mepCurveList, rp, "")
+                        : TiltedArrayHanger.CreateSingleHanger(Doc, linkDoc, Selection, mepCurveList, rp, "");
+                if (!placed)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
         /// <summary>What action writes to standard output, where the stand-in's dialogs go.</summary>
         public static string Output(Action action)
         {
