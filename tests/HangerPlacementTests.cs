@@ -14,6 +14,17 @@ namespace SelvaNix.Tests
         static double Rotation(FamilyInstance hanger) => ((LocationPoint)hanger.Location).Rotation * 180 / Math.PI;
         static double Value(FamilyInstance hanger, string name) => ElemParameter.GetSizeValue(hanger, name) / Mm;
 
+        /// <summary>Two trays at angle and a plane whose normal is at normalAngle: a run that must fail; its output.</summary>
+        static string PlaceFailing(Model model, double angle, double normalAngle)
+        {
+            XYZ along = Model.Along(angle);
+            bool placed = true;
+            string output = Model.Output(() => placed = model.PlaceHangers(
+                new Element[] { model.Tray(along, 0), model.Tray(along, 500) }, model.Plane(along, 2000, Model.Along(normalAngle))));
+            Assert.False(placed);
+            return output;
+        }
+
         [Theory]
         [InlineData(0, 2000, 250, 90)]           // along X: the worked example of the issue
         [InlineData(90, -250, 2000, 0)]          // along Y: no turn
@@ -97,14 +108,8 @@ namespace SelvaNix.Tests
         public void APlaneThatDoesNotCrossTheTraysSquarelyPlacesNoHanger(double angle)
         {
             Model model = new Model();
-            XYZ along = Model.Along(angle);
-            bool placed = true;
 
-            string output = Model.Output(() => placed = model.PlaceHangers(
-                new Element[] { model.Tray(along, 0), model.Tray(along, 500) }, model.Plane(along, 2000, Model.Along(angle + 45))));
-
-            Assert.False(placed);
-            Assert.Contains("请选择与管线垂直的平面！", output);
+            Assert.Contains("请选择与管线垂直的平面！", PlaceFailing(model, angle, angle + 45));
             Assert.Empty(model.Hangers());
         }
 
@@ -112,14 +117,8 @@ namespace SelvaNix.Tests
         public void WithoutTheHangerTypeLoadedNoHangerIsPlaced()
         {
             Model model = new Model(hangerType: false);
-            XYZ along = Model.Along(0);
-            bool placed = true;
 
-            string output = Model.Output(() => placed = model.PlaceHangers(
-                new Element[] { model.Tray(along, 0), model.Tray(along, 500) }, model.Plane(along, 2000, along)));
-
-            Assert.False(placed);
-            Assert.Contains("请载入指定吊架族！", output);
+            Assert.Contains("请载入指定吊架族！", PlaceFailing(model, 0, 0));
             Assert.Empty(model.Hangers());
         }
 
@@ -127,14 +126,8 @@ namespace SelvaNix.Tests
         public void WithNoSlabAboveTheHeightsAreNotSet()
         {
             Model model = new Model(slab: false);
-            XYZ along = Model.Along(0);
-            bool placed = true;
 
-            string output = Model.Output(() => placed = model.PlaceHangers(
-                new Element[] { model.Tray(along, 0), model.Tray(along, 500) }, model.Plane(along, 2000, along)));
-
-            Assert.False(placed);
-            Assert.Contains("管线上方没有楼板！", output);
+            Assert.Contains("管线上方没有楼板！", PlaceFailing(model, 0, 0));
             Assert.False(Assert.Single(model.Hangers()).Parameters.Single(p => p.Definition.Name == "吊架高度一").HasValue);
         }
 
