@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -7,17 +8,20 @@ namespace SelvaNix.Tests
 {
     public class CommandTests
     {
-        [Fact]
-        public void CreateCommandEndsCancelledUnderTheRegistrationCheckAndTouchesNothing()
+        [Theory]
+        [InlineData(typeof(SeveralHangersCreateQ))]
+        [InlineData(typeof(SeveralHangersDimensionQ))]
+        public void CommandsEndCancelledUnderTheRegistrationCheckAndTouchNothing(Type commandType)
         {
             Model model = new Model();
             XYZ along = Model.Along(0);
             model.Selection.Answers.Enqueue(new Element[] { model.Tray(along, 0), model.Tray(along, 500) });
             model.Selection.Answers.Enqueue(model.Plane(along, 2000, XYZ.BasisX));
             int elements = new FilteredElementCollector(model.Doc).Count();
+            IExternalCommand command = (IExternalCommand)Activator.CreateInstance(commandType);
             string message = string.Empty;
 
-            Result result = new SeveralHangersCreateQ().Execute(new ExternalCommandData(model.UiApp), ref message, new ElementSet());
+            Result result = command.Execute(new ExternalCommandData(model.UiApp), ref message, new ElementSet());
 
             Assert.Equal(Result.Cancelled, result);
             Assert.Equal(elements, new FilteredElementCollector(model.Doc).Count());
