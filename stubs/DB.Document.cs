@@ -181,9 +181,10 @@ namespace Autodesk.Revit.DB
             foreach (Element element in view.Document.Elements.Where(filter.Passes))
             {
                 double? t = element.HitDistance(origin, direction);
-                if (t.HasValue && (nearest == null || t.Value * direction.GetLength() < nearest.Proximity))
+                double proximity = t.GetValueOrDefault() * direction.GetLength();
+                if (t.HasValue && (nearest == null || proximity < nearest.Proximity))
                 {
-                    nearest = new ReferenceWithContext(new Reference(element, origin + direction * t.Value), t.Value * direction.GetLength());
+                    nearest = new ReferenceWithContext(new Reference(element, origin + direction * t.Value), proximity);
                 }
             }
             return nearest;
