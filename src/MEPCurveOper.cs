@@ -470,21 +470,21 @@ namespace SelvaNix
                 double p = (startPoint.X - endPoint.X) / distance;
                 double q = (startPoint.Y - endPoint.Y) / distance;
                 double s = (startPoint.Z - endPoint.Z) / distance;
-                double start_X = startPoint.X;
-                double start_Y = startPoint.Y;
-                double start_Z = startPoint.Z;
+                double start_X = startPoint.X + p * startMepAdditionalWidth;
+                double start_Y = startPoint.Y + q * startMepAdditionalWidth;
+                double start_Z = startPoint.Z + s * startMepAdditionalWidth;
                 XYZ start_tiltedPoint = new XYZ(start_X, start_Y, start_Z);
 
                 //方向向量
                 double p_p = (endPoint.X - startPoint.X) / distance;
                 double q_q = (endPoint.Y - startPoint.Y) / distance;
                 double s_s = (endPoint.Z - startPoint.Z) / distance;
-                double end_X = endPoint.X;
-                double end_Y = endPoint.Y;
-                double end_Z = endPoint.Z;
+                double end_X = endPoint.X + p_p * endMepAdditionalWidth;
+                double end_Y = endPoint.Y + q_q * endMepAdditionalWidth;
+                double end_Z = endPoint.Z + s_s * endMepAdditionalWidth;
                 XYZ end_tiltedPoint = new XYZ(end_X, end_Y, end_Z);
-                // This is the midpoint of the two intersect points, without the outer margins. It
-                // matches the width centre only when both end margins are equal.
+                // This is the midpoint of the two outer edges: each intersect point moved outward
+                // by its run's margin, so it is the centre of the width.
                 return new XYZ((start_tiltedPoint.X + end_tiltedPoint.X) / 2,
                               (start_tiltedPoint.Y + end_tiltedPoint.Y) / 2,
                               (start_tiltedPoint.Z + end_tiltedPoint.Z) / 2);

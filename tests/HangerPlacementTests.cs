@@ -65,6 +65,21 @@ namespace SelvaNix.Tests
             Assert.Equal(1300, Value(hanger, "吊架宽度"), 6);
         }
 
+        [Fact]
+        public void ATiltedHangerIsCentredBetweenTheOuterEdgesOfTraysOfDifferentWidths()
+        {
+            Model model = new Model();
+            XYZ along = Model.Along(30);
+
+            // The edges stand at -100 - 50 and 500 + 200 + 50 mm across the run.
+            Assert.True(model.PlaceHangers(new Element[] { model.Tray(along, 0), model.Tray(along, 500, 400) }, model.Plane(along, 2000, along)));
+
+            FamilyInstance hanger = Assert.Single(model.Hangers());
+            XYZ expected = along * (2000 * Mm) + Model.Across(along) * (300 * Mm) + Model.P(0, 0, 2950);
+            Assert.True(((LocationPoint)hanger.Location).Point.DistanceTo(expected) < 0.001 * Mm);
+            Assert.Equal(900, Value(hanger, "吊架宽度"), 6);
+        }
+
         [Theory]
         [InlineData(0)]
         [InlineData(90)]

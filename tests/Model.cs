@@ -27,14 +27,17 @@ namespace SelvaNix.Tests
         public readonly Level Level;
         public readonly UIApplication UiApp;
 
-        public Model(bool hangerType = true, bool slab = true)
+        public Model(bool hangerType = true, bool slab = true, bool namedDimensionTypes = true)
         {
             Doc = new Document(Application, "/models/机电.rvt");
             Doc.ActiveView = new View(Doc, "1F 平面");
             Level = new Level(Doc, "1F");
             new DimensionType(Doc, "线性尺寸");
-            new DimensionType(Doc, "CT间距尺寸1");
-            new DimensionType(Doc, "CT标注");
+            if (namedDimensionTypes)
+            {
+                new DimensionType(Doc, "CT间距尺寸1");
+                new DimensionType(Doc, "CT标注");
+            }
             if (hangerType)
             {
                 // The cross member along the family's X; the height markers at its ends, 10 and 20 mm up.
@@ -64,11 +67,11 @@ namespace SelvaNix.Tests
         /// <summary>The plan vector a quarter turn left of along: across the run.</summary>
         public static XYZ Across(XYZ along) => new XYZ(-along.Y, along.X, 0);
 
-        /// <summary>A 200 × 100 mm tray 6 m long at 3 m, offset mm across the run from the origin.</summary>
-        public CableTray Tray(XYZ along, double offset)
+        /// <summary>A tray width × 100 mm, 6 m long at 3 m, offset mm across the run from the origin.</summary>
+        public CableTray Tray(XYZ along, double offset, double width = 200)
         {
             XYZ start = Across(along) * (offset * Mm) + P(0, 0, 3000);
-            return new CableTray(Doc, Level, start, start + along * (6000 * Mm), 200 * Mm, 100 * Mm);
+            return new CableTray(Doc, Level, start, start + along * (6000 * Mm), width * Mm, 100 * Mm);
         }
 
         /// <summary>A plane at distance mm along the run, drawn across it, with the normal given.</summary>
@@ -109,6 +112,33 @@ namespace SelvaNix.Tests
             }
             return true;
         }
+
+        /// <summary>
+        /// What SeveralHangersDimensionQ.Execute calls after the registration check, in its order, with
+        /// the hangers and the point queued as the user's picks.
+        /// </summary>
+        public void Dimension(IEnumerable<Element> hangers, XYZ picked)
+        {
+            Selection.Answers.Enqueue(hangers.ToList());
+            Selection.Answers.Enqueue(picked);
+            IList<Reference> hangerList = ElemSelFilter.SelectHanger(Selection);
+            XYZ point = Selection.PickPoint("");
+            string hangerAngle = HangerOper.GetMultipleHangerAngle(Doc, hangerList);
+            if (hangerAngle == "Horizontal")
+            {
+                HorizontalArrayHanger.CreateDimension(Doc, hangerList, point);
+            }
+            else if (hangerAngle == "Vertical")
+            {
+                VerticalArrayHanger.CreateDimension(Doc, hangerList, point);
+            }
+            else
+            {
+                TiltedArrayHanger.CreateDimension(Doc, hangerList, point);
+            }
+        }
+
+        public List<Dimension> Dimensions() => new FilteredElementCollector(Doc).OfClass(typeof(Dimension)).Cast<Dimension>().ToList();
 
         /// <summary>What action writes to standard output, where the stand-in's dialogs go.</summary>
         public static string Output(Action action)
