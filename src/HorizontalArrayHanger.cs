@@ -24,7 +24,7 @@ namespace SelvaNix
                 foreach (Element elem in dimTypeCollector)
                 {
                     // The dimension style is looked up by exact name; if absent, dimtype stays
-                    // null and is still assigned.
+                    // null and the dimension keeps the type it was created with.
                     if (elem.Name == "CT间距尺寸1")
                     {
                         dimtype = doc.GetElement(elem.Id) as DimensionType;
@@ -69,7 +69,10 @@ namespace SelvaNix
                     Transaction transaction = new Transaction(doc);
                     transaction.Start("createDimension");
                     Dimension dimension = doc.Create.NewDimension(doc.ActiveView, temp, references);
-                    dimension.DimensionType = dimtype;
+                    if (null != dimtype)
+                    {
+                        dimension.DimensionType = dimtype;
+                    }
                     transaction.Commit();
                 }
             }

@@ -71,7 +71,10 @@ namespace SelvaNix
                     // dimension.
                     Parameter parameter = dim.get_Parameter(BuiltInParameter.DIM_LOCK_VALUE);
                     parameter.Set(0);
-                    dim.DimensionType = dimtype;
+                    if (null != dimtype)
+                    {
+                        dim.DimensionType = dimtype;
+                    }
                     tran.Commit();
                 }
                 #endregion

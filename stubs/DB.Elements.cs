@@ -328,7 +328,7 @@ namespace Autodesk.Revit.DB
             set
             {
                 Document.CheckModifiable();
-                dimensionType = value;
+                dimensionType = value ?? throw new ArgumentNullException(nameof(value));
             }
         }
     }

@@ -19,27 +19,10 @@ namespace SelvaNix.Tests
                 model.Plane(along, 1000, along), model.Plane(along, 2000, along), model.Plane(along, 3500, along)));
             List<FamilyInstance> hangers = model.Hangers();
             XYZ picked = along * (2500 * Model.Mm) + across * (-800 * Model.Mm);
-            model.Selection.Answers.Enqueue(new Element[] { hangers[2], hangers[0], hangers[1] });
-            model.Selection.Answers.Enqueue(picked);
 
-            // SeveralHangersDimensionQ.Execute's calls after the registration check, in its order.
-            IList<Reference> hangerList = ElemSelFilter.SelectHanger(model.Selection);
-            XYZ point = model.Selection.PickPoint("");
-            string hangerAngle = HangerOper.GetMultipleHangerAngle(model.Doc, hangerList);
-            if (hangerAngle == "Horizontal")
-            {
-                HorizontalArrayHanger.CreateDimension(model.Doc, hangerList, point);
-            }
-            else if (hangerAngle == "Vertical")
-            {
-                VerticalArrayHanger.CreateDimension(model.Doc, hangerList, point);
-            }
-            else
-            {
-                TiltedArrayHanger.CreateDimension(model.Doc, hangerList, point);
-            }
+            model.Dimension(new Element[] { hangers[2], hangers[0], hangers[1] }, picked);
 
-            List<Dimension> dimensions = new FilteredElementCollector(model.Doc).OfClass(typeof(Dimension)).Cast<Dimension>().ToList();
+            List<Dimension> dimensions = model.Dimensions();
             Assert.Equal(2, dimensions.Count);
             for (int i = 0; i < 2; i++)
             {
@@ -57,6 +40,19 @@ namespace SelvaNix.Tests
                 Parameter lockValue = dimension.get_Parameter(BuiltInParameter.DIM_LOCK_VALUE);
                 Assert.Equal(lockCleared, lockValue.HasValue && lockValue.AsDouble() == 0);
             }
+        }
+
+        [Fact]
+        public void ATiltedRowIsDimensionedWithoutItsNamedDimensionType()
+        {
+            Model model = new Model(namedDimensionTypes: false);
+            XYZ along = Model.Along(30);
+            Assert.True(model.PlaceHangers(new Element[] { model.Tray(along, 0), model.Tray(along, 500) },
+                model.Plane(along, 1000, along), model.Plane(along, 2000, along)));
+
+            model.Dimension(model.Hangers(), along * (1500 * Model.Mm));
+
+            Assert.Single(model.Dimensions());
         }
     }
 }
