@@ -293,10 +293,10 @@ namespace SelvaNix
             XYZ vecLineB = _lineB.Direction;
 
             // vecLineA的反向量与vecLineB的夹角
-            double angle = Math.Round(vecLineA.Negate().AngleTo(vecLineB));
+            double angle = Math.Round(vecLineA.Negate().AngleTo(vecLineB), 2);
 
             // 获取vecLineA与vecLineB的夹角
-            double angleNormal = Math.Round(vecLineA.AngleTo(vecLineB));
+            double angleNormal = Math.Round(vecLineA.AngleTo(vecLineB), 2);
 
             // Either same or opposite direction is accepted; the distance is from B's origin to
             // line A, which is unbounded-insensitive only if A is extended far enough.
