@@ -174,11 +174,11 @@ namespace SelvaNix
             try
             {
                 double additionalWidth = 0;
-                // For a duct, the height parameter is used as the width. Any category other than
-                // duct, tray or pipe gives 0, so it adds no margin.
+                // For a duct, its width across the run. Any category other than duct, tray or
+                // pipe gives 0, so it adds no margin.
                 if (elem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_DuctCurves)
                 {
-                    Parameter ductWidthPar = elem.get_Parameter(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM);
+                    Parameter ductWidthPar = elem.get_Parameter(BuiltInParameter.RBS_CURVE_WIDTH_PARAM);
                     double ductWidth = ductWidthPar.AsDouble();
                     //风管附加宽度
                     additionalWidth = ductWidth / 2 + 50 * LibGlobal.MmToFeet;
@@ -217,7 +217,7 @@ namespace SelvaNix
             try
             {
                 // When a tray is present, only the lowest tray sets the level and pipes are
-                // ignored. Otherwise every element must expose an outer diameter parameter.
+                // ignored. Otherwise every element must be a pipe or a duct.
                 if (HaveCableTray(elemList))
                 {
                     CableTray oneCableTray = OneCableTray(elemList) as CableTray;
@@ -332,9 +332,10 @@ namespace SelvaNix
             {
                 foreach (Element elem in elemList)
                 {
-                    // This throws if an element lacks an outer diameter, for example a duct or
-                    // tray.
-                    theTempDiameter = elem.get_Parameter(BuiltInParameter.RBS_PIPE_OUTER_DIAMETER).AsDouble();
+                    // A duct's height stands for the outer diameter. This throws if an element
+                    // has neither, for example a tray.
+                    theTempDiameter = elem.get_Parameter(elem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_DuctCurves
+                        ? BuiltInParameter.RBS_CURVE_HEIGHT_PARAM : BuiltInParameter.RBS_PIPE_OUTER_DIAMETER).AsDouble();
                     theTempLocationCurve = elem.Location as LocationCurve;
                     theTempStartPoint = theTempLocationCurve.Curve.GetEndPoint(0);
                     // Only the start point is used, so for a sloped run this is the underside at
