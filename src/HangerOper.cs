@@ -137,7 +137,7 @@ namespace SelvaNix
         {
             try
             {
-                Transaction trans = new Transaction(doc, "create hanger");
+                using Transaction trans = new Transaction(doc, "create hanger");
                 trans.Start();
                 // The symbol must be active before placement. Activate is called inside the open
                 // transaction.
@@ -178,7 +178,7 @@ namespace SelvaNix
             Line rotateline = Line.CreateBound(new XYZ(hangerLocPoint.X, hangerLocPoint.Y, -1000), hangerLocPoint);
             try
             {
-                Transaction trans = new Transaction(doc, "rotate hanger");
+                using Transaction trans = new Transaction(doc, "rotate hanger");
                 trans.Start();
                 // A run along X gets a 90° turn. The quadrant branches offset the XY angle by the
                 // signs of the two cosines. When a cosine is exactly 0 and no branch matches, no
@@ -223,7 +223,7 @@ namespace SelvaNix
             double height =hangerWidth; 
             try
             {
-                Transaction trans = new Transaction(doc, "change hanger width");
+                using Transaction trans = new Transaction(doc, "change hanger width");
                 trans.Start();
                 // Only the first parameter named "吊架宽度" is set. If none exists, the transaction
                 // commits with no change.
@@ -288,7 +288,7 @@ namespace SelvaNix
         {
             try
             {
-                Transaction trans = new Transaction(doc, "修改吊架高度");
+                using Transaction trans = new Transaction(doc, "修改吊架高度");
                 trans.Start();
                 foreach (Parameter item in familyInstance.Parameters)
                 {

@@ -31,8 +31,8 @@ namespace SelvaNix
                     }
                 }
                 // Opens its own transaction, so this must not be called while another transaction
-                // is open on doc. A throw after Start leaves it uncommitted.
-                Transaction trans = new Transaction(doc, "Duplicate New FamilySymbol");
+                // is open on doc. A throw after Start rolls it back.
+                using Transaction trans = new Transaction(doc, "Duplicate New FamilySymbol");
                 trans.Start();
                 // Duplicate throws when the name already exists, so check with ifExistHangerType
                 // first.

@@ -66,7 +66,7 @@ namespace SelvaNix
                     references.Append(baseRefer2);
                     // One transaction per dimension, so an exception partway leaves earlier
                     // dimensions committed.
-                    Transaction transaction = new Transaction(doc);
+                    using Transaction transaction = new Transaction(doc);
                     transaction.Start("createDimension");
                     Dimension dimension = doc.Create.NewDimension(doc.ActiveView, temp, references);
                     if (null != dimtype)

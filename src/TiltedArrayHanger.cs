@@ -64,7 +64,7 @@ namespace SelvaNix
                     XYZ p2 = intersectHangerList.ElementAt(i + 1).IntersectPoint;
                     Line line = Line.CreateBound(p1, p2);
 
-                    Transaction tran = new Transaction(doc);
+                    using Transaction tran = new Transaction(doc);
                     tran.Start("create Dimension");
                     Dimension dim = doc.Create.NewDimension(doc.ActiveView, line, references);
                     // Dimension value lock is cleared so later hanger moves can update the

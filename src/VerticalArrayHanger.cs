@@ -82,7 +82,7 @@ namespace SelvaNix
 
                     // Each dimension gets its own transaction, so those committed before a failure
                     // stay in the document.
-                    Transaction tran = new Transaction(doc);
+                    using Transaction tran = new Transaction(doc);
                     tran.Start("createDimension");
 
 

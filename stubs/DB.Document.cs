@@ -53,7 +53,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Transaction
+    public class Transaction : IDisposable
     {
         readonly Document document;
         bool started;
@@ -85,6 +85,18 @@ namespace Autodesk.Revit.DB
                 throw new InvalidOperationException("The transaction has not been started.");
             }
             document.InTransaction = started = false;
+        }
+
+        /// <summary>
+        /// Rolls back a transaction left open, as Revit does; the stand-in keeps no undo record, so it
+        /// only closes it.
+        /// </summary>
+        public void Dispose()
+        {
+            if (started)
+            {
+                document.InTransaction = started = false;
+            }
         }
     }
 
