@@ -148,11 +148,11 @@ namespace SelvaNix
 
                     }
                 }
-                // The dialog does not stop execution; a null name then reaches Contains and
-                // throws, so the caller gets an exception after two dialogs.
+                // With no matching link the dialog is shown and null returned.
                 if (null == linkFileName)
                 {
                     TaskDialog.Show("GARRARIX", "找不到链接土建模型！！");
+                    return null;
                 }
                 List<String> allLinkFilePath = GetAllLinkFilePath(doc);
                 string linkFile = GetSingleLinkFilePath(allLinkFilePath, linkFileName);
@@ -190,6 +190,7 @@ namespace SelvaNix
                 if (null == linkFileName)
                 {
                     TaskDialog.Show("GARRARIX", "找不到链接机电模型！！");
+                    return null;
                 }
                 List<String> allLinkFilePath = GetAllLinkFilePath(doc);
                 string linkFile = GetSingleLinkFilePath(allLinkFilePath, linkFileName);
@@ -227,6 +228,7 @@ namespace SelvaNix
                 if (null == linkFileName)
                 {
                     TaskDialog.Show("GARRARIX", "找不到链接喷淋模型！！");
+                    return null;
                 }
                 List<String> allLinkFilePath = GetAllLinkFilePath(doc);
                 string linkFile = GetSingleLinkFilePath(allLinkFilePath, linkFileName);
