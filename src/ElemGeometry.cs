@@ -252,8 +252,8 @@ namespace SelvaNix
             double value0 = ((pX - p0X) * (p1X - p0X) + (pY - p0Y) * (p1Y - p0Y)) / (Math.Pow(p1X - p0X, 2) + Math.Pow(p1Y - p0Y, 2));
 
             // 求出垂足坐标
-            double perpenX = Math.Round(value0 * (p1X - p0X) + p0X, 2);
-            double perpenY = Math.Round(value0 * (p1Y - p0Y) + p0Y, 2);
+            double perpenX = value0 * (p1X - p0X) + p0X;
+            double perpenY = value0 * (p1Y - p0Y) + p0Y;
 
             perpendicularPoint = new XYZ(perpenX, perpenY, 0);
             return perpendicularPoint;
@@ -532,9 +532,9 @@ namespace SelvaNix
                 }
                 foreach (Line l in lineList)
                 {
-                    // If the previous search failed, lineB is null and this throws, so the count
-                    // check below is only reached when every link was found.
-                    if (l.GetEndPoint(0).DistanceTo(lineB.GetEndPoint(1)) < 0.1 / 304.8)
+                    // If the previous search failed, lineB is null and nothing more is found, so
+                    // the count check below shows the error.
+                    if (null != lineB && l.GetEndPoint(0).DistanceTo(lineB.GetEndPoint(1)) < 0.1 / 304.8)
                     {
                         lineC = l;
                         lineCount++;
@@ -543,7 +543,7 @@ namespace SelvaNix
                 }
                 foreach (Line l in lineList)
                 {
-                    if (l.GetEndPoint(0).DistanceTo(lineC.GetEndPoint(1)) < 0.1 / 304.8)
+                    if (null != lineC && l.GetEndPoint(0).DistanceTo(lineC.GetEndPoint(1)) < 0.1 / 304.8)
                     {
                         lineD = l;
                         lineCount++;
@@ -552,7 +552,7 @@ namespace SelvaNix
                 }
                 foreach (Line l in lineList)
                 {
-                    if (l.GetEndPoint(0).DistanceTo(lineD.GetEndPoint(1)) < 0.1 / 304.8)
+                    if (null != lineD && l.GetEndPoint(0).DistanceTo(lineD.GetEndPoint(1)) < 0.1 / 304.8)
                     {
                         lineE = l;
                         lineCount++;
@@ -561,7 +561,7 @@ namespace SelvaNix
                 }
                 foreach (Line l in lineList)
                 {
-                    if (l.GetEndPoint(0).DistanceTo(lineE.GetEndPoint(1)) < 0.1 / 304.8)
+                    if (null != lineE && l.GetEndPoint(0).DistanceTo(lineE.GetEndPoint(1)) < 0.1 / 304.8)
                     {
                         lineF = l;
                         lineCount++;
@@ -570,7 +570,7 @@ namespace SelvaNix
                 }
                 foreach (Line l in lineList)
                 {
-                    if (l.GetEndPoint(0).DistanceTo(lineF.GetEndPoint(1)) < 0.1 / 304.8)
+                    if (null != lineF && l.GetEndPoint(0).DistanceTo(lineF.GetEndPoint(1)) < 0.1 / 304.8)
                     {
                         lineG = l;
                         lineCount++;
@@ -579,7 +579,7 @@ namespace SelvaNix
                 }
                 foreach (Line l in lineList)
                 {
-                    if (l.GetEndPoint(0).DistanceTo(lineG.GetEndPoint(1)) < 0.1 / 304.8)
+                    if (null != lineG && l.GetEndPoint(0).DistanceTo(lineG.GetEndPoint(1)) < 0.1 / 304.8)
                     {
                         lineH = l;
                         lineCount++;
