@@ -8,7 +8,7 @@ namespace SelvaNix
 {
     /// <summary>
     /// Finds linked models of the active document and opens them by path. Every lookup shows a
-    /// dialog on error and then rethrows.
+    /// dialog on error and then rethrows; a civil, MEP or sprinkler link not found gives null.
     /// </summary>
     class FileOper
     {
