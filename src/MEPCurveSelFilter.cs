@@ -12,7 +12,7 @@ namespace SelvaNix
         {
             int elecategoryId = element.Category.Id.IntegerValue;
             // Built-in category id; elements without a category would throw here.
-            if (elecategoryId == -2008130)          // 线槽的Category
+            if (elecategoryId == (int)BuiltInCategory.OST_CableTray)          // 线槽的Category
             {
                 return true;
             }
@@ -35,7 +35,7 @@ namespace SelvaNix
         {
             int elecategoryId = element.Category.Id.IntegerValue;
             // Built-in category id for reference planes.
-            if (elecategoryId == -2000530)          // Referenceplane的Cateroty
+            if (elecategoryId == (int)BuiltInCategory.OST_CLines)          // Referenceplane的Cateroty
             {
                 return true;
             }
@@ -53,9 +53,9 @@ namespace SelvaNix
     {
         public bool AllowElement(Element elem)
         {
-            int elycategoryId = elem.Category.Id.IntegerValue;
+            int elecategoryId = elem.Category.Id.IntegerValue;
             // 选择关联模型的吊架实例，写出吊架的型钢Reference
-            if (elycategoryId == -2000151)
+            if (elecategoryId == (int)BuiltInCategory.OST_GenericModel)
             {
                 return true;
             }
