@@ -41,18 +41,18 @@ namespace SelvaNix
         {
             // The marker arc radius in millimetres that identifies each height point: 1, 2 or 3.
             // An unknown name leaves 0, which matches no arc, so the method returns null.
-            double mm30 = 0;
+            double markerRadiusMm = 0;
             if (heightName == "吊架高度一")
             {
-                mm30 = 1;
+                markerRadiusMm = 1;
             }
             else if (heightName == "吊架高度二")
             {
-                mm30 = 2;
+                markerRadiusMm = 2;
             }
             else if (heightName == "中间支撑高度")
             {
-                mm30 = 3;
+                markerRadiusMm = 3;
             }
 
             // 参照点
@@ -83,7 +83,7 @@ namespace SelvaNix
                                 // Revit stores lengths in feet, so the radius is converted to
                                 // millimetres (×304.8) and rounded to two places before comparing;
                                 // a marker arc of radius 1 mm gives 1.00 and matches.
-                                if (Math.Round(l.Radius * 304.8, 2) == mm30)
+                                if (Math.Round(l.Radius * 304.8, 2) == markerRadiusMm)
                                 {
                                     // No break, so if several arcs share the radius the last one
                                     // enumerated wins.
@@ -226,12 +226,12 @@ namespace SelvaNix
             double pY = pointP.Y;
 
             // 直线的端点1
-            XYZ _lineEnd0 = (_line as Curve).GetEndPoint(0);
+            XYZ _lineEnd0 = _line.GetEndPoint(0);
             double p0X = _lineEnd0.X;
             double p0Y = _lineEnd0.Y;
 
             // 直线的端点2
-            XYZ _lineEnd1 = (_line as Curve).GetEndPoint(1);
+            XYZ _lineEnd1 = _line.GetEndPoint(1);
             double p1X = _lineEnd1.X;
             double p1Y = _lineEnd1.Y;
             // A horizontal line: the foot keeps P's X and the line's Y. Z is always set to 0, so
@@ -409,7 +409,7 @@ namespace SelvaNix
         public static XYZ FindBeamHangerBasePoint(FamilyInstance fi)
         {
             // 构造标高点参照
-            double mm30 = 1;
+            double markerRadiusMm = 1;
 
             // 参照点
             XYZ point = null;
@@ -434,7 +434,7 @@ namespace SelvaNix
                             Arc l = ie2.Current as Arc;
                             if (null != l)
                             {
-                                if (Math.Round(l.Radius * 304.8, 2) == mm30)
+                                if (Math.Round(l.Radius * 304.8, 2) == markerRadiusMm)
                                 {
                                     point = l.Center;
                                 }
@@ -523,7 +523,7 @@ namespace SelvaNix
                 {
                     // Lines are chained end-to-start within 0.1 mm (in feet); each next line must
                     // begin where the previous ends, so line direction in the family matters.
-                    if (l.GetEndPoint(0).DistanceTo(line11.GetEndPoint(1)) < 0.1 / 304.8)
+                    if (l.GetEndPoint(0).DistanceTo(line11.GetEndPoint(1)) < 0.1 * LibGlobal.MmToFeet)
                     {
                         lineB = l;
                         lineCount++;
@@ -534,7 +534,7 @@ namespace SelvaNix
                 {
                     // If the previous search failed, lineB is null and nothing more is found, so
                     // the count check below shows the error.
-                    if (null != lineB && l.GetEndPoint(0).DistanceTo(lineB.GetEndPoint(1)) < 0.1 / 304.8)
+                    if (null != lineB && l.GetEndPoint(0).DistanceTo(lineB.GetEndPoint(1)) < 0.1 * LibGlobal.MmToFeet)
                     {
                         lineC = l;
                         lineCount++;
@@ -543,7 +543,7 @@ namespace SelvaNix
                 }
                 foreach (Line l in lineList)
                 {
-                    if (null != lineC && l.GetEndPoint(0).DistanceTo(lineC.GetEndPoint(1)) < 0.1 / 304.8)
+                    if (null != lineC && l.GetEndPoint(0).DistanceTo(lineC.GetEndPoint(1)) < 0.1 * LibGlobal.MmToFeet)
                     {
                         lineD = l;
                         lineCount++;
@@ -552,7 +552,7 @@ namespace SelvaNix
                 }
                 foreach (Line l in lineList)
                 {
-                    if (null != lineD && l.GetEndPoint(0).DistanceTo(lineD.GetEndPoint(1)) < 0.1 / 304.8)
+                    if (null != lineD && l.GetEndPoint(0).DistanceTo(lineD.GetEndPoint(1)) < 0.1 * LibGlobal.MmToFeet)
                     {
                         lineE = l;
                         lineCount++;
@@ -561,7 +561,7 @@ namespace SelvaNix
                 }
                 foreach (Line l in lineList)
                 {
-                    if (null != lineE && l.GetEndPoint(0).DistanceTo(lineE.GetEndPoint(1)) < 0.1 / 304.8)
+                    if (null != lineE && l.GetEndPoint(0).DistanceTo(lineE.GetEndPoint(1)) < 0.1 * LibGlobal.MmToFeet)
                     {
                         lineF = l;
                         lineCount++;
@@ -570,7 +570,7 @@ namespace SelvaNix
                 }
                 foreach (Line l in lineList)
                 {
-                    if (null != lineF && l.GetEndPoint(0).DistanceTo(lineF.GetEndPoint(1)) < 0.1 / 304.8)
+                    if (null != lineF && l.GetEndPoint(0).DistanceTo(lineF.GetEndPoint(1)) < 0.1 * LibGlobal.MmToFeet)
                     {
                         lineG = l;
                         lineCount++;
@@ -579,7 +579,7 @@ namespace SelvaNix
                 }
                 foreach (Line l in lineList)
                 {
-                    if (null != lineG && l.GetEndPoint(0).DistanceTo(lineG.GetEndPoint(1)) < 0.1 / 304.8)
+                    if (null != lineG && l.GetEndPoint(0).DistanceTo(lineG.GetEndPoint(1)) < 0.1 * LibGlobal.MmToFeet)
                     {
                         lineH = l;
                         lineCount++;
