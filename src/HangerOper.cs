@@ -302,7 +302,7 @@ namespace SelvaNix
             }
             catch (Exception e)
             {
-                TaskDialog.Show("IBIMGLOBAL", "HangerOper.SetHangerOneHeight".ToString() + '\n' + e.Message);
+                TaskDialog.Show("IBIMGLOBAL", "HangerOper.SetHangerOneHeight" + '\n' + e.Message);
                 throw;
             }
         }
@@ -364,7 +364,7 @@ namespace SelvaNix
                 //横梁吊架定位点
                 XYZ basePoint = ElemGeometry.FindBeamHangerBasePoint(hangerInst);
                 //最终吊架高度应该等于两个Z轴之差的绝对值
-                double elemHeight = Math.Abs(z + 300 / 304.8 - basePoint.Z); 
+                double elemHeight = Math.Abs(z + 300 * LibGlobal.MmToFeet - basePoint.Z); 
                 SetHangerOneHeight(doc, hangerInst, elemHeight, "吊架高度");
 
                 return true;

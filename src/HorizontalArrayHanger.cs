@@ -112,7 +112,7 @@ namespace SelvaNix
                 double sumOfMEPWidth = MEPCurveOper.GetSumOfALLMEPWidth(selElements) ;
                 // Total width is rounded to the nearest 50 mm and converted back to feet, e.g.
                 // 0.82 ft = 249.9 mm becomes 250 mm = 0.820 ft.
-                double mepWidth = Math.Round(((double)sumOfMEPWidth * 304.8) / 50, 0) * 50 / 304.8;
+                double mepWidth = Math.Round((sumOfMEPWidth * 304.8) / 50, 0) * 50 * LibGlobal.MmToFeet;
 
                 double _yValue = MEPCurveOper.GetYValueOfALLMEPWidth(selElements);
                 double _zValue = MEPCurveOper.GetZValueOfALLMEPWidth(selElements);

@@ -165,7 +165,7 @@ namespace SelvaNix
         /// <returns></returns>
         public static bool MEPCurveOrthogonalToPlane(MEPCurve _mepCurve, ReferencePlane _refPlane)
         {
-            LocationCurve mepCurveLine = (_mepCurve as Element).Location as LocationCurve;
+            LocationCurve mepCurveLine = _mepCurve.Location as LocationCurve;
             Line line = mepCurveLine.Curve as Line;
             XYZ mepDirection = line.Direction;
             XYZ refPlaneDirecition = _refPlane.Normal;

@@ -111,7 +111,7 @@ namespace SelvaNix
                 // 获取集合的总宽度读当前视图选定的是bottom alignment ，ok~！
                 double sumOfTiltedMEPWidth = MEPCurveOper.GetSumOfTiltedMEPWidth(intersectMEPCurveList);
                 // Rounded to the nearest 50 mm, e.g. 370 mm becomes 350 mm, then back to feet.
-                double mepWidth = Math.Round(((double)sumOfTiltedMEPWidth * 304.8) / 50, 0) * 50 / 304.8;
+                double mepWidth = Math.Round((sumOfTiltedMEPWidth * 304.8) / 50, 0) * 50 * LibGlobal.MmToFeet;
                 // 获取排序后集合的中点
                 XYZ refPoint = MEPCurveOper.FindCenterPointOfTiltedElements(intersectMEPCurveList);
                 double xValue = refPoint.X;

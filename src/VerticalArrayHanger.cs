@@ -24,12 +24,12 @@ namespace SelvaNix
                 itemCollector.OfClass(typeof(DimensionType));
                 // Falls back to the first dimension type in the document when none has the wanted
                 // name; ElementAt(0) throws if the document has no dimension types.
-                DimensionType dimensionType = (DimensionType)itemCollector.ElementAt(0) as DimensionType;
+                DimensionType dimensionType = itemCollector.ElementAt(0) as DimensionType;
                 foreach (Element item in itemCollector)
                 {
                     if (item.Name == "CT间距尺寸1")
                     {
-                        dimensionType = (DimensionType)doc.GetElement(item.Id) as DimensionType;
+                        dimensionType = doc.GetElement(item.Id) as DimensionType;
                         break;
                     }
                 }
@@ -134,7 +134,7 @@ namespace SelvaNix
                 // Revit stores lengths in feet, so 304.8 converts to millimetres and back. The
                 // total width is rounded to the nearest 50 mm, e.g. 0.82 ft = 249.9 mm becomes 250
                 // mm, 0.8202 ft.
-                double width = (Math.Round(((totalWidth * 304.8) / 50)) * 50) / 304.8; //总宽度按50mm取整
+                double width = Math.Round((totalWidth * 304.8) / 50) * 50 * LibGlobal.MmToFeet; //总宽度按50mm取整
 
                 double PointX = MEPCurveOper.GetXValueOfALLMEPWidth(selElements);
                 double PointZ = MEPCurveOper.GetZValueOfALLMEPWidth(selElements);
