@@ -25,9 +25,6 @@ namespace SelvaNix
                 {
                     for (int j = i + 1; j < list.Count; j++)
                     {
-                        // r1 is read before the swap, so temp still holds the old item at i when
-                        // list[i] is overwritten.
-                        Reference r1 = list.ElementAt(i);
                         // Both X values are recomputed on every comparison because the list
                         // changes under the loop; caching them by index would go stale after a
                         // swap.
@@ -35,7 +32,7 @@ namespace SelvaNix
                         double r2x = ElemGeometry.GetXValueOfPoint(doc, list, j);
                         if (r1x > r2x)
                         {
-                            Reference temp = r1;             // 中间数据值
+                            Reference temp = list[i];             // 中间数据值
                             list[i] = list[j];
                             list[j] = temp;
                         }
@@ -60,12 +57,11 @@ namespace SelvaNix
                 {
                     for (int j = i + 1; j < list.Count; j++)
                     {
-                        Reference r1 = list.ElementAt(i);
                         double r1y = ElemGeometry.GetYValueOfPoint(doc, list, i);
                         double r2y = ElemGeometry.GetYValueOfPoint(doc, list, j);
                         if (r1y > r2y)
                         {
-                            Reference temp = r1;             // 中间数据值
+                            Reference temp = list[i];             // 中间数据值
                             list[i] = list[j];
                             list[j] = temp;
                         }

@@ -220,7 +220,6 @@ namespace SelvaNix
         /// <param name="hangerWidth"></param>
         public static void SetHangerWidth(Document doc, FamilyInstance familyInstance, double hangerWidth)
         {
-            double height =hangerWidth; 
             try
             {
                 using Transaction trans = new Transaction(doc, "change hanger width");
@@ -232,7 +231,7 @@ namespace SelvaNix
                     if (item.Definition.Name == "吊架宽度")
                     {
                         //更改吊架宽度要大于管道才行
-                        item.Set(height);
+                        item.Set(hangerWidth);
                         break;
                     }
                 }

@@ -142,9 +142,8 @@ namespace SelvaNix
                 // 旋转吊架
                 HangerOper.RotateHanger(doc, hanger_instance, temp, pt);
 
-                bool isLocationHangerHeightSuccess = true;
                 // 根据基线几何定位高度
-                isLocationHangerHeightSuccess = HangerOper.SetHangerHeight(doc, linkDoc, hanger_instance);
+                bool isLocationHangerHeightSuccess = HangerOper.SetHangerHeight(doc, linkDoc, hanger_instance);
                 // A height failure still leaves the created hanger in the model; only the return
                 // value reports it.
                 if (isLocationHangerHeightSuccess == false)

@@ -534,10 +534,7 @@ namespace SelvaNix
                         }
                     }
                 }
-                Reference reference2 = referenceWithContext.GetReference();
-                XYZ point = reference2.GlobalPoint;
-                XYZ basePoint2 = point;
-                return basePoint2;
+                return referenceWithContext.GetReference().GlobalPoint;
             }
             catch (Exception e)
             {

@@ -142,9 +142,8 @@ namespace SelvaNix
                 // 旋转吊架
                 HangerOper.RotateHanger(doc, hanger_instance, temp, pointHanger);
 
-                bool isLocationHangerHeightSuccess = true;
                 // 根据基线几何定位高度
-                isLocationHangerHeightSuccess = HangerOper.SetHangerHeight(doc, linkDoc, hanger_instance);
+                bool isLocationHangerHeightSuccess = HangerOper.SetHangerHeight(doc, linkDoc, hanger_instance);
                 // A false result still leaves the new hanger in place.
                 if (isLocationHangerHeightSuccess == false)
                 {

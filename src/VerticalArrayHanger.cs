@@ -160,10 +160,9 @@ namespace SelvaNix
                 HangerOper.RotateHanger(doc, selectedHanger, mepCurve, point);         //设定吊架旋转方向
 
                 //设定吊架挂起高度
-                bool returnResult = true;
                 // The hanger already exists at this point; a false result reports failure but
                 // leaves it in the model.
-                returnResult = HangerOper.SetHangerHeight(doc, linkDoc, selectedHanger);
+                bool returnResult = HangerOper.SetHangerHeight(doc, linkDoc, selectedHanger);
                 if (!returnResult)
                 {
                     TaskDialog.Show("HangerTool", "吊架族名称有误！");
