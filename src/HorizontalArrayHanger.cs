@@ -61,14 +61,14 @@ namespace SelvaNix
                     Reference baseRefer2 = ElemGeometry.GetReferenceOfHanger(elem_r2);
                     p1 = points[i] as XYZ;
                     p2 = points[i + 1] as XYZ;
-                    Line temp = Line.CreateBound(p1, p2);
+                    Line line = Line.CreateBound(p1, p2);
                     references.Append(baseRefer1);
                     references.Append(baseRefer2);
                     // One transaction per dimension, so an exception partway leaves earlier
                     // dimensions committed.
                     using Transaction transaction = new Transaction(doc);
                     transaction.Start("createDimension");
-                    Dimension dimension = doc.Create.NewDimension(doc.ActiveView, temp, references);
+                    Dimension dimension = doc.Create.NewDimension(doc.ActiveView, line, references);
                     if (null != dimtype)
                     {
                         dimension.DimensionType = dimtype;
@@ -123,7 +123,7 @@ namespace SelvaNix
                 // Level and rotation come from the first selected tray only, so all trays are
                 // assumed to share them.
                 Element elem = selElements.First();
-                MEPCurve temp = elem as MEPCurve;
+                MEPCurve mepCurve = elem as MEPCurve;
                 // 获取线槽的标高值
                 Level level = doc.GetElement(elem.LevelId) as Level;
                 // 判定吊架载入何种划分类型的链接族
@@ -140,7 +140,7 @@ namespace SelvaNix
                 // 放置吊架后读取assemblyHangerWidth，对此值赋新值，以吊架族水平标注与此参数相关联
                 HangerOper.SetHangerWidth(doc, hanger_instance, mepWidth);
                 // 旋转吊架
-                HangerOper.RotateHanger(doc, hanger_instance, temp, pt);
+                HangerOper.RotateHanger(doc, hanger_instance, mepCurve, pt);
 
                 // 根据基线几何定位高度
                 bool isLocationHangerHeightSuccess = HangerOper.SetHangerHeight(doc, linkDoc, hanger_instance);

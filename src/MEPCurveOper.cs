@@ -185,10 +185,10 @@ namespace SelvaNix
                 }
                 else if (elem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_CableTray)
                 {
-                    Parameter ductWidthPar = elem.get_Parameter(BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM);
-                    double ductWidth = ductWidthPar.AsDouble();
+                    Parameter cableTrayWidthPar = elem.get_Parameter(BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM);
+                    double cableTrayWidth = cableTrayWidthPar.AsDouble();
                     //桥架附加宽度
-                    additionalWidth = ductWidth / 2 + 50 * LibGlobal.MmToFeet;
+                    additionalWidth = cableTrayWidth / 2 + 50 * LibGlobal.MmToFeet;
                 }
                 else if (elem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_PipeCurves)
                 {
@@ -222,13 +222,13 @@ namespace SelvaNix
                 {
                     CableTray oneCableTray = OneCableTray(elemList) as CableTray;
                     Parameter eleHeightPar = oneCableTray.get_Parameter(BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM);
-                    double ductHeight = eleHeightPar.AsDouble() / 2;
+                    double halfCableTrayHeight = eleHeightPar.AsDouble() / 2;
                     //获得该线起点的Z坐标就ok
                     LocationCurve eleLocationCurve = oneCableTray.Location as LocationCurve;
                     XYZ eleStartPoint = eleLocationCurve.Curve.GetEndPoint(0);
                     // This is the start point centre Z minus half the tray height, which gives the
                     // tray's bottom face at that end.
-                    zValue = eleStartPoint.Z - ductHeight;
+                    zValue = eleStartPoint.Z - halfCableTrayHeight;
                 }
                 else
                 {

@@ -124,7 +124,7 @@ namespace SelvaNix
 
                 // Rotation and level follow the first run after sorting.
                 Element elem = listMEPCurves.First();
-                MEPCurve temp = elem as MEPCurve;
+                MEPCurve sortedMEPCurve = elem as MEPCurve;
                 Level level = doc.GetElement(elem.LevelId) as Level;
 
                 bool isOnlyCableTray = MEPCurveOper.IsOnlyCableTray(listMEPCurves);
@@ -140,7 +140,7 @@ namespace SelvaNix
                 // 放置吊架后读取assemblyHangerWidth，对此值赋新值，以吊架族水平标注与此参数相关联
                 HangerOper.SetHangerWidth(doc, hanger_instance, mepWidth);
                 // 旋转吊架
-                HangerOper.RotateHanger(doc, hanger_instance, temp, pointHanger);
+                HangerOper.RotateHanger(doc, hanger_instance, sortedMEPCurve, pointHanger);
 
                 // 根据基线几何定位高度
                 bool isLocationHangerHeightSuccess = HangerOper.SetHangerHeight(doc, linkDoc, hanger_instance);
