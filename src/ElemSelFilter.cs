@@ -42,11 +42,10 @@ namespace SelvaNix
         {
             try
             {
-                Reference r = null;
                 ISelectionFilter sf = new PipeAndCableTraySF();
                 // Cancelling the pick throws, which is caught here and turned into a message and
                 // null.
-                r = sel.PickObject(ObjectType.Element, sf, "请选择水管或桥架");
+                Reference r = sel.PickObject(ObjectType.Element, sf, "请选择水管或桥架");
                 return r;
             }
             catch (Exception)
@@ -65,9 +64,8 @@ namespace SelvaNix
         {
             try
             {
-                Reference r = null;
                 ISelectionFilter sf = new ReferencePlaneSF();
-                r = sel.PickObject(ObjectType.Element, sf, "请选择参考平面！");
+                Reference r = sel.PickObject(ObjectType.Element, sf, "请选择参考平面！");
                 return r;
             }
             catch (Exception)
@@ -100,9 +98,8 @@ namespace SelvaNix
         {
             try
             {
-                Reference r = null;
                 ISelectionFilter sf = new HangerSF();
-                r = sel.PickObject(ObjectType.Element, sf, "请选择吊架");
+                Reference r = sel.PickObject(ObjectType.Element, sf, "请选择吊架");
                 return r;
             }
             catch (Exception e)

@@ -23,10 +23,9 @@ namespace SelvaNix
             UIApplication uiApp = commandData.Application;
             UIDocument uiDoc = commandData.Application.ActiveUIDocument;
             Document doc = uiDoc.Document;
-            String projectName = String.Empty;
             // Keeps only the text after the last backslash of the document path, for the usage
             // record; an unsaved document gives an empty path and so an empty name.
-            projectName = doc.PathName.Substring(doc.PathName.LastIndexOf("\\") + 1);     
+            String projectName = doc.PathName.Substring(doc.PathName.LastIndexOf("\\") + 1);     
             Selection selection = uiDoc.Selection;
             Document linkDoc = null;         
             try
